@@ -41,7 +41,8 @@ public class FirsttimeCanvas : MonoBehaviour
     {
         GameManager.Instance.AddCoin(50, delegate ()
         {
-            StartCoroutine(HomeManager.Instance.Counting());
+            // Counted on home, as this canvas and its coroutines are destroyed.
+            HomeManager.Instance.StartCoroutine(HomeManager.Instance.Counting());
         });
         Destroy(gameObject);
     }

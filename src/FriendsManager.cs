@@ -21,8 +21,7 @@ public class FriendsManager : Singleton<FriendsManager>
     GameObject firstChild;
 
     /// <summary>
-    /// The list is rebuilt on Show only after AddFriend sets this flag. Removals destroy their row
-    /// directly instead.
+    /// The list is rebuilt on Show only after AddFriend or a removal sets this flag.
     /// </summary>
     bool bRefresh = true;
 
@@ -248,7 +247,9 @@ public class FriendsManager : Singleton<FriendsManager>
                 PlayerPrefs.DeleteKey("FRIENDS_ID" + fcount);
                 PlayerPrefs.DeleteKey("FRIENDS_ID" + fcount);
 
-                Destroy(friendList.GetChild(i).gameObject);
+                // The rows are relabelled to match the slots, and the extra last row dropped.
+                bRefresh = true;
+                Show();
                 break;
             }
         }
@@ -269,7 +270,8 @@ public class FriendsManager : Singleton<FriendsManager>
         PlayerPrefs.DeleteKey("FRIENDS_ID" + fcount);
         PlayerPrefs.DeleteKey("FRIENDS_ID" + fcount);
 
-        Destroy(friendList.GetChild(index).gameObject);
+        bRefresh = true;
+        Show();
     }
     public void CloseFriendProfile()
     {

@@ -256,9 +256,12 @@ public class Player : MonoBehaviour
         List<UnoCard> cardYellow = new List<UnoCard>();
         List<UnoCard> cardGreen = new List<UnoCard>();
         List<UnoCard> cardBlue = new List<UnoCard>();
+        List<UnoCard> cardBlack = new List<UnoCard>();
 
         foreach (var card in cards)
         {
+            if (card.cardColor == UnoCard.CardColor.BLACK)
+                cardBlack.Add(card);
             if(card.cardColor == UnoCard.CardColor.RED)
                 cardRed.Add(card);
             if (card.cardColor == UnoCard.CardColor.YELLOW)
@@ -332,6 +335,8 @@ public class Player : MonoBehaviour
 
             dicCards.Remove(strKey);
         }
+        // Wild cards have no colour group and come last, so the hand keeps them.
+        tempCards.AddRange(cardBlack);
         
         cards.Clear();
         // The hand list is replaced by the regrouped one, so any caller still holding the list

@@ -178,6 +178,10 @@ public class RankPopup : Singleton<RankPopup> {
                         GameObject go = Instantiate (rankItemPref);
                         go.transform.SetParent (coinList, false);
                         item = go.transform;
+                        // The row's player is read at tap time, as the row may be relabelled.
+                        go.GetComponent<Button> ().onClick.AddListener (delegate () {
+                            FriendFuncPopup.Instance.Show (go.transform.GetChild (3).GetComponent<Text> ().text, go.transform.GetChild (1).GetComponent<Text> ().text);
+                        });
                     }
 
                     item.GetChild (0).GetComponent<Text> ().text = idx.ToString ();
@@ -252,6 +256,10 @@ public class RankPopup : Singleton<RankPopup> {
                         GameObject go = Instantiate (rankItemPref);
                         go.transform.SetParent (winList, false);
                         item = go.transform;
+                        // The row's player is read at tap time, as the row may be relabelled.
+                        go.GetComponent<Button> ().onClick.AddListener (delegate () {
+                            FriendFuncPopup.Instance.Show (go.transform.GetChild (3).GetComponent<Text> ().text, go.transform.GetChild (1).GetComponent<Text> ().text);
+                        });
                     }
 
                     item.GetChild (0).GetComponent<Text> ().text = idx.ToString ();
