@@ -81,11 +81,11 @@ public static class Program
         return true;
     }
 
-    /// <summary>A name, or name#k for the k-th of siblings that share it.</summary>
+    /// <summary>A name, or name#k for the k-th of the active siblings that share it.</summary>
     static string Segment(Transform t)
     {
         List<Transform> siblings = t.parent == null ? Engine.Roots.ToList() : t.parent.Cast<Transform>().ToList();
-        List<Transform> same = siblings.Where(s => s.name == t.name).ToList();
+        List<Transform> same = siblings.Where(s => s.name == t.name && (s.gameObject.activeSelf || s == t)).ToList();
         return same.Count > 1 ? t.name + "#" + (same.IndexOf(t) + 1) : t.name;
     }
 

@@ -173,7 +173,7 @@ public static class Scene
         Tap("Rate", p, profile.Rate);
         Tap("Ads", p, profile.Ads);
         Tap("Shop", p, profile.ShowShop);
-        Tap("Customise", p, profile.CustomBoard);
+        Tap("CustomBoard", p, profile.CustomBoard);
         Tap("Close", p, profile.Hide);
         profile.avatarView = Make("AvatarView", p, false);
         ScrollRect scroll;

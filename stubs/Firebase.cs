@@ -21,7 +21,12 @@ namespace Firebase.Unity.Editor
 {
     public static class FirebaseEditorExtensions
     {
-        public static void SetEditorDatabaseUrl(this FirebaseApp app, string url) { app.databaseUrl = url; }
+        /// <summary>The database is read again from its URL, as by a new start of the app.</summary>
+        public static void SetEditorDatabaseUrl(this FirebaseApp app, string url)
+        {
+            app.databaseUrl = url;
+            Database.FirebaseDatabase.instance = null;
+        }
     }
 }
 
@@ -38,13 +43,12 @@ namespace Firebase.Database
 {
     public class FirebaseDatabase
     {
-        static FirebaseDatabase instance;
-        readonly string url, file;
+        internal static FirebaseDatabase instance;
+        readonly string file;
         internal Dictionary<string, object> root = new Dictionary<string, object>();
 
         FirebaseDatabase(string url)
         {
-            this.url = url;
             bool local = url != null && !url.StartsWith("http://") && !url.StartsWith("https://");
             file = local ? Path.GetFullPath(url) : null;
             if (local && File.Exists(file)) root = (Dictionary<string, object>)FromJson(JsonDocument.Parse(File.ReadAllText(file)).RootElement) ?? root;
@@ -55,8 +59,7 @@ namespace Firebase.Database
         {
             get
             {
-                string url = FirebaseApp.DefaultInstance.databaseUrl;
-                if (instance == null || instance.url != url) instance = new FirebaseDatabase(url);
+                if (instance == null) instance = new FirebaseDatabase(FirebaseApp.DefaultInstance.databaseUrl);
                 return instance;
             }
         }
