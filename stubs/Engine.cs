@@ -99,11 +99,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (Component c in components.ToArray()) Engine.Send(c, methodName, value == null ? new object[0] : new[] { value });
-        }
-
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.ActiveObjects().Where(go => go.tag == tag).ToArray(); }
     }
@@ -180,11 +175,11 @@ namespace UnityEngine
 
     public class SpriteRenderer : Behaviour { public Sprite sprite; }
 
+    /// <summary>There is no sound device here: playing makes no sound.</summary>
     public class AudioSource : Behaviour
     {
         public bool mute;
-        public int timesPlayed;
-        public void Play() { timesPlayed++; }
+        public void Play() { }
     }
 
     public class Sprite : Object
@@ -289,7 +284,7 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        /// <summary>Unloads the scene at once, as when another scene is loaded.</summary>
+        /// <summary>Unloads the scene at once and ends the services' sessions, as when the app starts anew.</summary>
         public static void Clear()
         {
             OnMain(() =>

@@ -9,24 +9,21 @@ namespace Facebook.Unity
 {
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
-    public interface IResult
+    public interface IResult { }
+    public interface IGraphResult : IResult
     {
         string RawResult { get; }
-        bool Cancelled { get; }
+        Texture2D Texture { get; }
     }
-
-    public interface IGraphResult : IResult { Texture2D Texture { get; } }
-    public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+    public interface ILoginResult : IResult { }
     public interface IShareResult : IResult { }
 
     class Result : IGraphResult, ILoginResult, IShareResult
     {
         public string RawResult { get; set; }
-        public bool Cancelled { get; set; }
         public Texture2D Texture { get; set; }
-        public AccessToken AccessToken { get; set; }
     }
 
     public class AccessToken
@@ -44,7 +41,7 @@ namespace Facebook.Unity
         {
             string id = Environment.GetEnvironmentVariable("FACEBOOK_USER_ID");
             AccessToken.Set(string.IsNullOrEmpty(id) ? null : id);
-            callback(new Result { Cancelled = !IsLoggedIn, AccessToken = AccessToken.CurrentAccessToken });
+            callback(new Result());
         }
 
         public static void LogOut() { AccessToken.Set(null); }

@@ -23,7 +23,6 @@ public class Room
     public string Name;
     public int PlayerCount = 1;
     public byte MaxPlayers;
-    public Hashtable CustomProperties;
 }
 
 public class RaiseEventOptions { }
@@ -57,7 +56,7 @@ public static class PhotonNetwork
 
     public static bool CreateRoom(string roomName, RoomOptions roomOptions)
     {
-        room = new Room { Name = roomName, MaxPlayers = roomOptions.MaxPlayers, CustomProperties = roomOptions.CustomRoomProperties };
+        room = new Room { Name = roomName, MaxPlayers = roomOptions.MaxPlayers };
         Engine.SendToAll("OnCreatedRoom");
         Engine.SendToAll("OnJoinedRoom");
         return true;
