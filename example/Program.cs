@@ -113,16 +113,16 @@ public static class Program
         foreach (var (t, path) in All())
         {
             if (!Visible(t.gameObject)) continue;
-            string plain = path;
+            // Face-down cards are all alike, so they are printed without their number.
             string bare = string.Join("/", path.Split('/').Select(s => s.Split('#')[0]));
             Text text = t.GetComponent<Text>();
             Button button = t.GetComponent<Button>();
             InputField input = t.GetComponent<InputField>();
             SpriteRenderer sprite = t.GetComponent<SpriteRenderer>();
-            if (text != null) lines.Add(plain + " = " + text.text);
-            if (input != null) lines.Add(plain + " [input" + (input.interactable ? "" : ", off") + "] " + input.text);
-            if (button != null) lines.Add((t.name == "Card" ? bare : plain) + " [button" + (button.interactable ? "" : ", off") + "]");
-            if (sprite != null && sprite.sprite != null) lines.Add(plain + " <" + sprite.sprite.name + ">");
+            if (text != null) lines.Add(path + " = " + text.text);
+            if (input != null) lines.Add(path + " [input" + (input.interactable ? "" : ", off") + "] " + input.text);
+            if (button != null) lines.Add((t.name == "Card" ? bare : path) + " [button" + (button.interactable ? "" : ", off") + "]");
+            if (sprite != null && sprite.sprite != null) lines.Add(path + " <" + sprite.sprite.name + ">");
         }
         List<string> shown = new List<string>();
         for (int i = 0; i < lines.Count; )
