@@ -27,9 +27,9 @@ namespace UnityEngine.Networking
 
         internal static Task<HttpResponseMessage> Send(string url)
         {
+            string proxy = Environment.GetEnvironmentVariable("UNITY_WEB_PROXY");
             return Task.Run(async () =>
             {
-                string proxy = Environment.GetEnvironmentVariable("UNITY_WEB_PROXY");
                 HttpClientHandler handler = new HttpClientHandler();
                 if (!string.IsNullOrEmpty(proxy)) { handler.Proxy = new WebProxy(proxy); handler.UseProxy = true; }
                 using (HttpClient client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) })

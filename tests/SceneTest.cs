@@ -119,7 +119,7 @@ public abstract class SceneTest : IDisposable
     protected static List<string> Hand(Player seat) { return seat.GetCards().Select(c => c.cardColor + " " + c.cardType).ToList(); }
     #endregion
 
-    /// <summary>A proxy on this machine that answers every request with this Date header.</summary>
+    /// <summary>A proxy on this machine that answers one request with this Date header.</summary>
     protected static void DateServer(string date)
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -127,20 +127,16 @@ public abstract class SceneTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_WEB_PROXY", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
         Task.Run(async () =>
         {
-            for (int i = 0; i < 5; i++)
+            using (TcpClient client = await listener.AcceptTcpClientAsync())
+            using (NetworkStream stream = client.GetStream())
             {
-                using (TcpClient client = await listener.AcceptTcpClientAsync())
-                using (NetworkStream stream = client.GetStream())
-                {
-                    byte[] buffer = new byte[4096];
-                    string request = string.Empty;
-                    int read = 1;
-                    while (read > 0 && !request.Contains("\r\n\r\n")) request += Encoding.ASCII.GetString(buffer, 0, read = await stream.ReadAsync(buffer));
-                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nDate: " + date + "\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
-                    await stream.WriteAsync(reply);
-                }
+                listener.Stop();
+                byte[] buffer = new byte[4096];
+                string request = string.Empty;
+                int read = 1;
+                while (read > 0 && !request.Contains("\r\n\r\n")) request += Encoding.ASCII.GetString(buffer, 0, read = await stream.ReadAsync(buffer));
+                await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nDate: " + date + "\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
             }
-            listener.Stop();
         });
     }
 }
