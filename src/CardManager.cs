@@ -46,11 +46,17 @@ public class CardManager : Singleton<CardManager>
         UnoCard card = Instantiate(cardPrefab).GetComponent<UnoCard>();
         card.cardColor = color;
         card.cardType = type;
+        PutInDeck(card);
+        allCards.Add(card);
+    }
+
+    /// <summary>The card lies face down and hidden in the deck.</summary>
+    private void PutInDeck(UnoCard card)
+    {
         card.transform.SetParent(deckRoot, false);
         card.TurnFaceUp(false);
         card.gameObject.SetActive(false);
         deck.Add(card);
-        allCards.Add(card);
     }
 
     /// <summary>All cards gone, from the deck, the pile and the hands.</summary>
@@ -107,10 +113,7 @@ public class CardManager : Singleton<CardManager>
         cards.Shuffle();
         foreach (UnoCard card in cards)
         {
-            card.transform.SetParent(deckRoot, false);
-            card.TurnFaceUp(false);
-            card.gameObject.SetActive(false);
-            deck.Add(card);
+            PutInDeck(card);
         }
     }
 

@@ -186,7 +186,7 @@ namespace Firebase.Database
             return Child("-" + now.ToString("x16") + Guid.NewGuid().ToString("N").Substring(0, 4));
         }
 
-        public Task SetValueAsync(object value) { Set(path, DatabaseValue(value)); db.Save(); return Task.CompletedTask; }
+        public Task SetValueAsync(object value) { Set(path, FirebaseDatabase.FromValue(value)); db.Save(); return Task.CompletedTask; }
 
         public Task SetRawJsonValueAsync(string json) { Set(path, FirebaseDatabase.FromJson(JsonDocument.Parse(json).RootElement)); db.Save(); return Task.CompletedTask; }
 
@@ -195,12 +195,10 @@ namespace Firebase.Database
         /// <summary>Sets each value at its path under this reference, all at once.</summary>
         public Task UpdateChildrenAsync(IDictionary<string, object> update)
         {
-            foreach (KeyValuePair<string, object> p in update) Set(path.Concat(Split(p.Key)).ToArray(), DatabaseValue(p.Value));
+            foreach (KeyValuePair<string, object> p in update) Set(path.Concat(Split(p.Key)).ToArray(), FirebaseDatabase.FromValue(p.Value));
             db.Save();
             return Task.CompletedTask;
         }
-
-        static object DatabaseValue(object value) { return FirebaseDatabase.FromValue(value); }
 
         void Set(string[] at, object value)
         {
@@ -265,6 +263,5 @@ namespace Firebase.Database
     public class ChildChangedEventArgs : EventArgs
     {
         public DatabaseError DatabaseError { get; set; }
-        public DataSnapshot Snapshot { get; set; }
     }
 }

@@ -84,7 +84,7 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
         public string text = string.Empty;
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public bool isFocused { get; private set; }
-        public void Select() { isFocused = true; }
+        /// <summary>Focus only moves the on-screen keyboard, which the start does not have.</summary>
+        public void Select() { }
     }
 }
