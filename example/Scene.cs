@@ -58,7 +58,7 @@ public static class Scene
         return popup;
     }
 
-    static void SetPrivate(object target, string field, object value)
+    public static void SetPrivate(object target, string field, object value)
     {
         FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
         f.SetValue(target, f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, value) : value);

@@ -42,8 +42,9 @@ public class ChildSizeFitter : MonoBehaviour
         {
             childRectTransform = (RectTransform)(transform.GetChild(0).GetComponent<RectTransform>());
         }
-        float fWidth = rectTransform.sizeDelta.x;
-        float fHeight = rectTransform.sizeDelta.y;
+        // The offset is taken off the current size here, as it is added back below.
+        float fWidth = rectTransform.sizeDelta.x - offset.x;
+        float fHeight = rectTransform.sizeDelta.y - offset.y;
 
         if (horizontalFit == Type.PreferredSize)
         {

@@ -11,6 +11,7 @@ public class ConfirmBetPopup : Singleton<ConfirmBetPopup>
 
     private GameObject firstChild;
     private float fLastTimer = 1.0f;
+    private Coroutine effect;
 
     // Use this for initialization
     void Start()
@@ -35,7 +36,8 @@ public class ConfirmBetPopup : Singleton<ConfirmBetPopup>
 
     public void Show()
     {
-        StartCoroutine(ShowEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(ShowEffect());
 
         // With a bet of 100 the text reads: win 200, lose 100.
         int nessBet = BetPopup.Instance.SelectedBet();
@@ -46,7 +48,8 @@ public class ConfirmBetPopup : Singleton<ConfirmBetPopup>
 
     public void Hide()
     {
-        StartCoroutine(HideEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(HideEffect());
         HomeManager.Instance.Show();
     }
 

@@ -14,6 +14,7 @@ public class EventsPopup : Singleton<EventsPopup>
     public ScrollRect eventView;
     private GameObject firstChild;
     private float fLastTimer = 1.0f;
+    private Coroutine effect;
 
     // Use this for initialization
     void Start()
@@ -36,12 +37,14 @@ public class EventsPopup : Singleton<EventsPopup>
 
     public void Show()
     {
-        StartCoroutine(ShowEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(ShowEffect());
     }
 
     public void Hide()
     {
-        StartCoroutine(HideEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(HideEffect());
     }
 
     /// <summary>

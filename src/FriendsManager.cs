@@ -245,7 +245,7 @@ public class FriendsManager : Singleton<FriendsManager>
                 PlayerPrefs.SetString("FRIENDS_ID" + i, PlayerPrefs.GetString("FRIENDS_ID" + fcount, string.Empty));
                 PlayerPrefs.SetString("FRIENDS_NAME" + i, PlayerPrefs.GetString("FRIENDS_NAME" + fcount, string.Empty));
                 PlayerPrefs.DeleteKey("FRIENDS_ID" + fcount);
-                PlayerPrefs.DeleteKey("FRIENDS_ID" + fcount);
+                PlayerPrefs.DeleteKey("FRIENDS_NAME" + fcount);
 
                 // The rows are relabelled to match the slots, and the extra last row dropped.
                 bRefresh = true;
@@ -268,7 +268,7 @@ public class FriendsManager : Singleton<FriendsManager>
         PlayerPrefs.SetString("FRIENDS_ID" + index, PlayerPrefs.GetString("FRIENDS_ID" + fcount, string.Empty));
         PlayerPrefs.SetString("FRIENDS_NAME" + index, PlayerPrefs.GetString("FRIENDS_NAME" + fcount, string.Empty));
         PlayerPrefs.DeleteKey("FRIENDS_ID" + fcount);
-        PlayerPrefs.DeleteKey("FRIENDS_ID" + fcount);
+        PlayerPrefs.DeleteKey("FRIENDS_NAME" + fcount);
 
         bRefresh = true;
         Show();

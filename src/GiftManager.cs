@@ -22,6 +22,7 @@ public class GiftManager : Singleton<GiftManager>
 
     private GameObject firstChild;
     private float fLastTimer = 1;
+    private Coroutine effect;
     private int hours;
     private int minutes;
     private int seconds;
@@ -60,9 +61,9 @@ public class GiftManager : Singleton<GiftManager>
 
             //DailyReward
             int lastGiftDay = PlayerPrefs.GetInt("LastGiftDay", -1);
-            if (lastGiftDay != DateTime.Now.Day)
+            if (lastGiftDay != (DateTime.Now.Date - DateTime.MinValue).Days)
             {
-                PlayerPrefs.SetInt("LastGiftDay", DateTime.Now.Day);
+                PlayerPrefs.SetInt("LastGiftDay", (DateTime.Now.Date - DateTime.MinValue).Days);
                 dailyButton.interactable = true;
                 dailyCoinText.gameObject.SetActive(true);
                 dailyTimeText.gameObject.SetActive(false);
@@ -85,9 +86,9 @@ public class GiftManager : Singleton<GiftManager>
         rateCoinText.text = "+5";
 
         int lastGiftDay = PlayerPrefs.GetInt("LastGiftDay", -1);
-        if (lastGiftDay != DateTime.Now.Day)
+        if (lastGiftDay != (DateTime.Now.Date - DateTime.MinValue).Days)
         {
-            PlayerPrefs.SetInt("LastGiftDay", DateTime.Now.Day);
+            PlayerPrefs.SetInt("LastGiftDay", (DateTime.Now.Date - DateTime.MinValue).Days);
             dailyButton.interactable = true;
             dailyCoinText.gameObject.SetActive(true);
             dailyTimeText.gameObject.SetActive(false);
@@ -107,14 +108,16 @@ public class GiftManager : Singleton<GiftManager>
             dailyCoinText.text = "+" + ResourcesManager.Instance.dailyRewardCoins[PlayerPrefs.GetInt("DailyReward", 0) % ResourcesManager.Instance.dailyRewardCoins.Length];
         }
 
-        StartCoroutine(ShowEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(ShowEffect());
 
         Firebase.Analytics.FirebaseAnalytics.LogEvent("ShowGift");
     }
 
     public void Hide()
     {
-        StartCoroutine(HideEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(HideEffect());
         HomeManager.Instance.Show();
         numberOfGift = CheckNumberofGift();
     }
@@ -165,7 +168,7 @@ public class GiftManager : Singleton<GiftManager>
         dailyTimeText.gameObject.SetActive(true);
         dailyCoinText.gameObject.SetActive(false);
 
-        PlayerPrefs.SetInt("DayRewarded", DateTime.Now.Day);
+        PlayerPrefs.SetInt("DayRewarded", (DateTime.Now.Date - DateTime.MinValue).Days);
         int daily = PlayerPrefs.GetInt("DailyReward", 0);
         GameManager.Instance.AddCoin(ResourcesManager.Instance.dailyRewardCoins[daily % ResourcesManager.Instance.dailyRewardCoins.Length], () =>
         {
@@ -198,7 +201,7 @@ public class GiftManager : Singleton<GiftManager>
         }
 
         int lastGiftDay = PlayerPrefs.GetInt("LastGiftDay", -1);
-        if (lastGiftDay != DateTime.Now.Day)
+        if (lastGiftDay != (DateTime.Now.Date - DateTime.MinValue).Days)
         {
             number++;
         }
@@ -207,7 +210,7 @@ public class GiftManager : Singleton<GiftManager>
             number++;
         }
 
-        int currentDailyAds = DateTime.Now.Day;
+        int currentDailyAds = (DateTime.Now.Date - DateTime.MinValue).Days;
 
         if (PlayerPrefs.GetInt("LastFreeCoinDay", -1) != currentDailyAds)
         {

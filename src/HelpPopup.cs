@@ -10,6 +10,7 @@ public class HelpPopup : Singleton<HelpPopup>
     private System.Action callback;
 
     private float fLastTimer = 1;
+    private Coroutine effect;
 
     void Start()
     {
@@ -32,7 +33,8 @@ public class HelpPopup : Singleton<HelpPopup>
 
     public void Show(System.Action callback = null)
     {
-        StartCoroutine(ShowEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(ShowEffect());
         if (callback != null)
         {
             this.callback = callback;
@@ -42,11 +44,13 @@ public class HelpPopup : Singleton<HelpPopup>
 
     public void Hide()
     {
-        StartCoroutine(HideEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(HideEffect());
         if (callback != null)
         {
             callback();
         }
+        callback = null;
     }
 
     IEnumerator ShowEffect()

@@ -210,9 +210,9 @@ public class HomeManager : Singleton<HomeManager>
             return;
             }
         System.DateTime nowTime = System.DateTime.Now;
-        int iNowDay = nowTime.Day;
-        // Only the day of the month is stored. The -1 default makes the first call ever reset the
-        // count, and any change of day number starts a fresh daily allowance.
+        int iNowDay = (nowTime.Date - System.DateTime.MinValue).Days;
+        // The day is stored as a count of days. The -1 default makes the first call ever reset the
+        // count, and any change of day starts a fresh daily allowance.
         if (PlayerPrefs.GetInt("LastFreeCoinDay", -1) != iNowDay)
             {
             PlayerPrefs.SetInt("AdsCount", 0);

@@ -15,6 +15,7 @@ public class OnlineBetPopup : Singleton<OnlineBetPopup> {
 
 	GameObject firstChild;
 	float fLastTimer = 1f;
+	Coroutine effect;
 
 	private void Start() {
 		firstChild = gameObject.transform.GetChild(0).gameObject;
@@ -95,10 +96,12 @@ public class OnlineBetPopup : Singleton<OnlineBetPopup> {
 
 		highBetText.text = "Bet\n" + ResourcesManager.Instance.highRollerValue;
 		highWinText.text = "Win\n" + ResourcesManager.Instance.highRollerValue*2;
-		StartCoroutine(ShowEffect());
+		if (effect != null) StopCoroutine(effect);
+		effect = StartCoroutine(ShowEffect());
 	}
 	public void Hide() {
-		StartCoroutine(HideEffect());
+		if (effect != null) StopCoroutine(effect);
+		effect = StartCoroutine(HideEffect());
 		HomeManager.Instance.Show();
 	}
 

@@ -11,6 +11,7 @@ public class PrivateRoomPopup : Singleton<PrivateRoomPopup>
     /// interrupted show closes smoothly.
     /// </summary>
     float fLastTimer = 1f;
+    Coroutine effect;
     
     // Use this for initialization
     void Start()
@@ -38,12 +39,14 @@ public class PrivateRoomPopup : Singleton<PrivateRoomPopup>
 
     public void Show()
     {
-        StartCoroutine(this.ShowEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(this.ShowEffect());
     }
     
     public void Hide()
     {
-        StartCoroutine(this.HideEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(this.HideEffect());
         // The home screen shows at once, while the popup is still shrinking.
         HomeManager.Instance.Show();
     }

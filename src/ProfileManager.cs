@@ -54,9 +54,9 @@ public class ProfileManager : Singleton<ProfileManager>
     void Start()
 	{
 		int lastDay = PlayerPrefs.GetInt(GameManager.LASTDAY, -1);
-		if(lastDay != DateTime.Now.Day)
+		if(lastDay != (DateTime.Now.Date - DateTime.MinValue).Days)
 		{
-			PlayerPrefs.SetInt(GameManager.LASTDAY, DateTime.Now.Day);
+			PlayerPrefs.SetInt(GameManager.LASTDAY, (DateTime.Now.Date - DateTime.MinValue).Days);
 			PlayerPrefs.SetFloat(GameManager.GAMETIMEDAY, 0);
 		}
 
@@ -881,7 +881,9 @@ public class ProfileManager : Singleton<ProfileManager>
             PlayerPrefs.SetInt(GameManager.AVATAR, -1);
             HomeManager.Instance.UpdateAvatar();
 
-            //add in avatar list
+            //add in avatar list, in place of the cell of an earlier picture
+            if (PlayerPrefs.GetInt(GameManager.FBAVATAR, 0) == 1)
+                Destroy(avatarList.GetChild(avatarList.childCount - 1).gameObject);
             PlayerPrefs.SetInt(GameManager.FBAVATAR, 1);
             int index = -1;
             GameObject newcell = Instantiate(item);
@@ -901,7 +903,7 @@ public class ProfileManager : Singleton<ProfileManager>
         {
             var dict = Json.Deserialize(result.RawResult) as IDictionary<string, object>;
 
-            if (dict != null)
+            if (dict != null && dict.ContainsKey("name"))
             {
                 string name = dict["name"].ToString();
                 PlayerPrefs.SetString(GameManager.PLAYERNAME, name);
@@ -962,7 +964,9 @@ public class ProfileManager : Singleton<ProfileManager>
             PlayerPrefs.SetInt(GameManager.AVATAR, -1);
             HomeManager.Instance.UpdateAvatar();
 
-            //add in avatar list
+            //add in avatar list, in place of the cell of an earlier picture
+            if (PlayerPrefs.GetInt(GameManager.FBAVATAR, 0) == 1)
+                Destroy(avatarList.GetChild(avatarList.childCount - 1).gameObject);
             PlayerPrefs.SetInt(GameManager.FBAVATAR, 1);
             int index = -1;
             GameObject newcell = Instantiate(item);
@@ -1029,9 +1033,9 @@ public class ProfileManager : Singleton<ProfileManager>
 	{
         string refLink = string.Empty;
         refLink = "https://play.google.com/store/apps/details?id=com.ixtelor.oonofriendsparty";
-        pauseBy = 2;
         if (PlayerPrefs.GetInt("Rated", 0) == 1)
             return;
+        pauseBy = 2;
         PlayerPrefs.SetInt("Rated", 1);
         Application.OpenURL(refLink);
         GiftManager.Instance.CheckNumberofGift();

@@ -4,6 +4,7 @@ public class QuitGamePopup : Singleton<QuitGamePopup>
 {
     private GameObject firstChild;
     private float fLastTimer = 1f;
+    private Coroutine effect;
     private void Start()
     {
         firstChild = transform.GetChild(0).gameObject;
@@ -22,7 +23,8 @@ public class QuitGamePopup : Singleton<QuitGamePopup>
     }
     public void Show()
     {
-        StartCoroutine(ShowEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(ShowEffect());
     }
     public bool IsShowing()
     {
@@ -30,7 +32,8 @@ public class QuitGamePopup : Singleton<QuitGamePopup>
     }
     public void Hide()
     {
-        StartCoroutine(HideEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(HideEffect());
     }
     public void Quit()
     {

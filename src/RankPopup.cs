@@ -21,6 +21,7 @@ public class RankPopup : Singleton<RankPopup> {
 
 	GameObject firstChild;
 	float fLastTimer = 1f;
+	Coroutine effect;
 
 	User myUser = new User ();
 
@@ -117,16 +118,18 @@ public class RankPopup : Singleton<RankPopup> {
             {
                 NewUser(1);
             }
-        });
+        }, () => { }); // A failed read leaves the stored user as it is.
     }
 
 	public void Show() {
-        StartCoroutine(ShowEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(ShowEffect());
         ShowCoinRank();
     }
 
 	public void Hide() {
-        StartCoroutine(HideEffect());
+        if (effect != null) StopCoroutine(effect);
+        effect = StartCoroutine(HideEffect());
         HomeManager.Instance.Show();
 	}
 
@@ -358,6 +361,7 @@ public class RankPopup : Singleton<RankPopup> {
 
             mDatabaseRef.Child("coins").OrderByChild("coin").LimitToLast(10).GetValueAsync().ContinueWith(task => {
                 if (task.IsFaulted) {
+                    PlayerPrefs.SetInt(GameManager.LASTREWARDMONTH, -1); // the reward is checked again at the next start
                 } else if (task.IsCompleted) {
                     DataSnapshot snapshot = task.Result;
                     int idx = 1;
@@ -370,6 +374,8 @@ public class RankPopup : Singleton<RankPopup> {
 
                     foreach (DataSnapshot child in sanpshotList)
                     {
+                        if (child.Child("uid").Value == null)
+                            continue;
                         string name = child.Child("username").Value.ToString();
                         string uid = child.Child("uid").Value.ToString();
                         int coin = int.Parse (child.Child ("coin").Value.ToString());
@@ -388,6 +394,7 @@ public class RankPopup : Singleton<RankPopup> {
 
             mDatabaseRef.Child("wins").OrderByChild("win").LimitToLast(10).GetValueAsync().ContinueWith(task => {
                 if (task.IsFaulted) {
+                    PlayerPrefs.SetInt(GameManager.LASTREWARDMONTH, -1);
                 } else if (task.IsCompleted) {
                     DataSnapshot snapshot = task.Result;
                     int idx = 1;
@@ -400,6 +407,8 @@ public class RankPopup : Singleton<RankPopup> {
 
                     foreach (DataSnapshot child in sanpshotList)
                     {
+                        if (child.Child("uid").Value == null)
+                            continue;
                         string name = child.Child("username").Value.ToString();
                         string uid = child.Child("uid").Value.ToString();
                         int win = int.Parse (child.Child ("win").Value.ToString());
@@ -471,13 +480,20 @@ public class RankPopup : Singleton<RankPopup> {
         mDatabaseRef.UpdateChildrenAsync(userUpdates);
     }
 
-    public void getUserData(string userId, Action<User> Callback)
+    /// <summary>
+    /// Callback gets null for a missing or unreadable user; a failed read goes to Failed where one
+    /// is given.
+    /// </summary>
+    public void getUserData(string userId, Action<User> Callback, Action Failed = null)
     {
         mDatabaseRef.Child("users").Child(userId).GetValueAsync().ContinueWith(task =>
         {
             if (task.IsFaulted)
             {
-                Callback(null);
+                if (Failed != null)
+                    Failed();
+                else
+                    Callback(null);
             }
             else if (task.IsCompleted)
             {

@@ -8,6 +8,7 @@ public class RatePopup : Singleton<RatePopup> {
 
     Action callback;
 	float fLastTimer = 1f;
+	Coroutine effect;
 
 	// Use this for initialization
 	void Start () {
@@ -25,7 +26,8 @@ public class RatePopup : Singleton<RatePopup> {
 	}
 
 	public void Show(Action callback = null) {
-		StartCoroutine (ShowEffect ());
+		if (effect != null) StopCoroutine(effect);
+		effect = StartCoroutine (ShowEffect ());
 
         if (callback != null)
             this.callback = callback;
@@ -34,10 +36,12 @@ public class RatePopup : Singleton<RatePopup> {
     }
 
 	public void Hide() {
-		StartCoroutine (HideEffect ());
+		if (effect != null) StopCoroutine(effect);
+		effect = StartCoroutine (HideEffect ());
 
         if (callback != null)
             callback();
+        callback = null;
     }
 
     public void Rate()

@@ -216,6 +216,8 @@ namespace UnityEngine
             Engine.Step(co);
             return co;
         }
+
+        public void StopCoroutine(Coroutine routine) { routine.done = true; }
     }
 
     public enum KeyCode { None, Escape }

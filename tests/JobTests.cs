@@ -350,6 +350,10 @@ public class JobTests : SceneTest
         ((RectTransform)board.GetChild(0)).sizeDelta = new Vector2(400, 10);
         Engine.Frame();
         Assert.Equal((440f, 30f), (board.sizeDelta.x, board.sizeDelta.y));
+        Scene.SetPrivate(board.GetComponent<ChildSizeFitter>(), "verticalFit", 0);
+        Engine.Frame();
+        Engine.Frame();
+        Assert.Equal(30f, board.sizeDelta.y);
 
         EventsPopup.Instance.eventView.normalizedPosition = new Vector2(0, 1);
         OnlineController.Instance.FriendAdded("Zoe");

@@ -8,6 +8,8 @@ using static UnoCard.CardType;
 /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
 public class RuleTests : SceneTest
 {
+    static int Today { get { return (DateTime.Now.Date - DateTime.MinValue).Days; } }
+
     [Fact]
     public void CheckCard_AndTimeOutCheckCard_ColourTypeActionAndWild()
     {
@@ -208,13 +210,13 @@ public class RuleTests : SceneTest
         PlayerPrefs.SetString(GameManager.PLAYERFBID, "fb");
         PlayerPrefs.SetInt("Rated", 1);
         Assert.Equal(2, gifts.CheckNumberofGift());
-        PlayerPrefs.SetInt("LastGiftDay", DateTime.Now.Day);
+        PlayerPrefs.SetInt("LastGiftDay", Today);
         Assert.Equal(2, gifts.CheckNumberofGift());
-        PlayerPrefs.SetInt("DayRewarded", DateTime.Now.Day);
+        PlayerPrefs.SetInt("DayRewarded", Today);
         Assert.Equal(1, gifts.CheckNumberofGift());
         PlayerPrefs.SetInt("AdsCount", 5);
         Assert.Equal(0, gifts.CheckNumberofGift());
-        PlayerPrefs.SetInt("LastFreeCoinDay", DateTime.Now.Day % 28 + 1);
+        PlayerPrefs.SetInt("LastFreeCoinDay", Today - 1);
         Assert.Equal(1, gifts.CheckNumberofGift());
     }
 
@@ -222,14 +224,14 @@ public class RuleTests : SceneTest
     public void FreeCoin_StopsAtTheDailyLimit_NewDayStartsAgain()
     {
         Launch();
-        PlayerPrefs.SetInt("LastFreeCoinDay", DateTime.Now.Day);
+        PlayerPrefs.SetInt("LastFreeCoinDay", Today);
         PlayerPrefs.SetInt("AdsCount", 4);
         Do("click Home/FreeCoin", "wait 3");
         Assert.Equal(20, Pref(GameManager.COIN));
         Do("click Home/FreeCoin");
         Assert.Equal("You reached maximum free coin today !!!", Text("Alert/Panel/Board/Message"));
         Assert.Equal(20, Pref(GameManager.COIN));
-        PlayerPrefs.SetInt("LastFreeCoinDay", DateTime.Now.Day % 28 + 1);
+        PlayerPrefs.SetInt("LastFreeCoinDay", Today - 1);
         Do("click Home/FreeCoin");
         Assert.Equal(40, Pref(GameManager.COIN));
         Assert.Equal(1, Pref("AdsCount"));
