@@ -57,6 +57,12 @@ public class GameManager : Singleton<GameManager>
     public const string WINKEY = "WINKEY";
     public const string LASTREWARDMONTH = "LASTREWARDMONTH";
 
+    /// <summary>
+    /// Today as a count of days: the form of every saved day (LASTDAY, LastGiftDay, DayRewarded,
+    /// LastFreeCoinDay), so the same day of another month differs.
+    /// </summary>
+    public static int Today { get { return (DateTime.Now.Date - DateTime.MinValue).Days; } }
+
     /// <summary>The room's event of a move: the card's code and the colour to play.</summary>
     public const byte MOVE_EVENT = 1;
 

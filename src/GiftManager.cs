@@ -61,9 +61,9 @@ public class GiftManager : Singleton<GiftManager>
 
             //DailyReward
             int lastGiftDay = PlayerPrefs.GetInt("LastGiftDay", -1);
-            if (lastGiftDay != (DateTime.Now.Date - DateTime.MinValue).Days)
+            if (lastGiftDay != GameManager.Today)
             {
-                PlayerPrefs.SetInt("LastGiftDay", (DateTime.Now.Date - DateTime.MinValue).Days);
+                PlayerPrefs.SetInt("LastGiftDay", GameManager.Today);
                 dailyButton.interactable = true;
                 dailyCoinText.gameObject.SetActive(true);
                 dailyTimeText.gameObject.SetActive(false);
@@ -86,9 +86,9 @@ public class GiftManager : Singleton<GiftManager>
         rateCoinText.text = "+5";
 
         int lastGiftDay = PlayerPrefs.GetInt("LastGiftDay", -1);
-        if (lastGiftDay != (DateTime.Now.Date - DateTime.MinValue).Days)
+        if (lastGiftDay != GameManager.Today)
         {
-            PlayerPrefs.SetInt("LastGiftDay", (DateTime.Now.Date - DateTime.MinValue).Days);
+            PlayerPrefs.SetInt("LastGiftDay", GameManager.Today);
             dailyButton.interactable = true;
             dailyCoinText.gameObject.SetActive(true);
             dailyTimeText.gameObject.SetActive(false);
@@ -168,7 +168,7 @@ public class GiftManager : Singleton<GiftManager>
         dailyTimeText.gameObject.SetActive(true);
         dailyCoinText.gameObject.SetActive(false);
 
-        PlayerPrefs.SetInt("DayRewarded", (DateTime.Now.Date - DateTime.MinValue).Days);
+        PlayerPrefs.SetInt("DayRewarded", GameManager.Today);
         int daily = PlayerPrefs.GetInt("DailyReward", 0);
         GameManager.Instance.AddCoin(ResourcesManager.Instance.dailyRewardCoins[daily % ResourcesManager.Instance.dailyRewardCoins.Length], () =>
         {
@@ -201,7 +201,7 @@ public class GiftManager : Singleton<GiftManager>
         }
 
         int lastGiftDay = PlayerPrefs.GetInt("LastGiftDay", -1);
-        if (lastGiftDay != (DateTime.Now.Date - DateTime.MinValue).Days)
+        if (lastGiftDay != GameManager.Today)
         {
             number++;
         }
@@ -210,7 +210,7 @@ public class GiftManager : Singleton<GiftManager>
             number++;
         }
 
-        int currentDailyAds = (DateTime.Now.Date - DateTime.MinValue).Days;
+        int currentDailyAds = GameManager.Today;
 
         if (PlayerPrefs.GetInt("LastFreeCoinDay", -1) != currentDailyAds)
         {

@@ -209,8 +209,7 @@ public class HomeManager : Singleton<HomeManager>
             AlertManager.Instance.Show("No Internet Connection !!!", 1);
             return;
             }
-        System.DateTime nowTime = System.DateTime.Now;
-        int iNowDay = (nowTime.Date - System.DateTime.MinValue).Days;
+        int iNowDay = GameManager.Today;
         // The day is stored as a count of days. The -1 default makes the first call ever reset the
         // count, and any change of day starts a fresh daily allowance.
         if (PlayerPrefs.GetInt("LastFreeCoinDay", -1) != iNowDay)

@@ -54,9 +54,9 @@ public class ProfileManager : Singleton<ProfileManager>
     void Start()
 	{
 		int lastDay = PlayerPrefs.GetInt(GameManager.LASTDAY, -1);
-		if(lastDay != (DateTime.Now.Date - DateTime.MinValue).Days)
+		if(lastDay != GameManager.Today)
 		{
-			PlayerPrefs.SetInt(GameManager.LASTDAY, (DateTime.Now.Date - DateTime.MinValue).Days);
+			PlayerPrefs.SetInt(GameManager.LASTDAY, GameManager.Today);
 			PlayerPrefs.SetFloat(GameManager.GAMETIMEDAY, 0);
 		}
 
