@@ -145,15 +145,15 @@ public class RankPopup : Singleton<RankPopup> {
                 DataSnapshot snapshot = task.Result;
                 int idx = 1;
 
-                List<DataSnapshot> sanpshotList = new List<DataSnapshot>();
+                List<DataSnapshot> snapshotList = new List<DataSnapshot>();
                 foreach(DataSnapshot child in snapshot.Children)
                 {
-                    sanpshotList.Insert(0, child);
+                    snapshotList.Insert(0, child);
                 }
 
                 Dictionary<string, int> keyList = new Dictionary<string, int>();
                 List<string> removeKeyList = new List<string>();
-                foreach (DataSnapshot child in sanpshotList)
+                foreach (DataSnapshot child in snapshotList)
                 {
                     string name = child.Child("username").Value.ToString();
                     string uid = string.Empty;
@@ -190,7 +190,7 @@ public class RankPopup : Singleton<RankPopup> {
                     item.GetChild (0).GetComponent<Text> ().text = idx.ToString ();
                     item.GetChild (1).GetComponent<Text> ().text = name;
                     item.GetChild (2).GetComponent<Text> ().text = coin.ToString ();
-                    item.GetChild (3).GetComponent<Text> ().text = uid.ToString ();
+                    item.GetChild (3).GetComponent<Text> ().text = uid;
 
                     idx++;
                 }
@@ -223,15 +223,15 @@ public class RankPopup : Singleton<RankPopup> {
                 DataSnapshot snapshot = task.Result;
                 int idx = 1;
 
-                List<DataSnapshot> sanpshotList = new List<DataSnapshot>();
+                List<DataSnapshot> snapshotList = new List<DataSnapshot>();
                 foreach(DataSnapshot child in snapshot.Children)
                 {
-                    sanpshotList.Insert(0, child);
+                    snapshotList.Insert(0, child);
                 }
 
                 Dictionary<string, int> keyList = new Dictionary<string, int>();
                 List<string> removeKeyList = new List<string>();
-                foreach (DataSnapshot child in sanpshotList)
+                foreach (DataSnapshot child in snapshotList)
                 {
                     string name = child.Child("username").Value.ToString();
                     string uid = string.Empty;
@@ -268,7 +268,7 @@ public class RankPopup : Singleton<RankPopup> {
                     item.GetChild (0).GetComponent<Text> ().text = idx.ToString ();
                     item.GetChild (1).GetComponent<Text> ().text = name;
                     item.GetChild (2).GetComponent<Text> ().text = win.ToString ();
-                    item.GetChild (3).GetComponent<Text> ().text = uid.ToString ();
+                    item.GetChild (3).GetComponent<Text> ().text = uid;
 
                     idx++;
                 }
@@ -336,21 +336,21 @@ public class RankPopup : Singleton<RankPopup> {
         if (!time.Time.HasValue)
             yield break;
 
-        int cM = time.Time.Value.Month;
-        int nM = time.Time.Value.AddDays(1).Date.Month;
-        if (cM != nM)
+        int thisMonth = time.Time.Value.Month;
+        int tomorrowMonth = time.Time.Value.AddDays(1).Date.Month;
+        if (thisMonth != tomorrowMonth)
         {
-            if (PlayerPrefs.GetInt(GameManager.LASTREWARDMONTH, -1) != cM)
+            if (PlayerPrefs.GetInt(GameManager.LASTREWARDMONTH, -1) != thisMonth)
             {
-                PlayerPrefs.SetInt(GameManager.LASTREWARDMONTH, cM);
+                PlayerPrefs.SetInt(GameManager.LASTREWARDMONTH, thisMonth);
                 reward = true;
             } 
         }
         else
         {
-            if (PlayerPrefs.GetInt(GameManager.LASTREWARDMONTH, cM) != cM)
+            if (PlayerPrefs.GetInt(GameManager.LASTREWARDMONTH, thisMonth) != thisMonth)
             {
-                PlayerPrefs.SetInt(GameManager.LASTREWARDMONTH, cM);
+                PlayerPrefs.SetInt(GameManager.LASTREWARDMONTH, thisMonth);
                 reward = true;
             }
         }
@@ -366,13 +366,13 @@ public class RankPopup : Singleton<RankPopup> {
                     DataSnapshot snapshot = task.Result;
                     int idx = 1;
 
-                    List<DataSnapshot> sanpshotList = new List<DataSnapshot>();
+                    List<DataSnapshot> snapshotList = new List<DataSnapshot>();
                     foreach(DataSnapshot child in snapshot.Children)
                     {
-                        sanpshotList.Insert(0, child);
+                        snapshotList.Insert(0, child);
                     }
 
-                    foreach (DataSnapshot child in sanpshotList)
+                    foreach (DataSnapshot child in snapshotList)
                     {
                         if (child.Child("uid").Value == null)
                             continue;
@@ -399,13 +399,13 @@ public class RankPopup : Singleton<RankPopup> {
                     DataSnapshot snapshot = task.Result;
                     int idx = 1;
 
-                    List<DataSnapshot> sanpshotList = new List<DataSnapshot>();
+                    List<DataSnapshot> snapshotList = new List<DataSnapshot>();
                     foreach(DataSnapshot child in snapshot.Children)
                     {
-                        sanpshotList.Insert(0, child);
+                        snapshotList.Insert(0, child);
                     }
 
-                    foreach (DataSnapshot child in sanpshotList)
+                    foreach (DataSnapshot child in snapshotList)
                     {
                         if (child.Child("uid").Value == null)
                             continue;
