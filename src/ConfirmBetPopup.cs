@@ -40,9 +40,9 @@ public class ConfirmBetPopup : Singleton<ConfirmBetPopup>
         effect = StartCoroutine(ShowEffect());
 
         // With a bet of 100 the text reads: win 200, lose 100.
-        int nessBet = BetPopup.Instance.SelectedBet();
-        descText.text = "Are you sure you want to bet <color=yellow>" + nessBet + "</color> coins for this game?" +
-            "\nIf you win, you'll receive <color=yellow>" + nessBet * 2 + "</color> coins." + " Either lose <color=yellow>" + nessBet +
+        int bet = BetPopup.Instance.SelectedBet();
+        descText.text = "Are you sure you want to bet <color=yellow>" + bet + "</color> coins for this game?" +
+            "\nIf you win, you'll receive <color=yellow>" + bet * 2 + "</color> coins." + " Either lose <color=yellow>" + bet +
             "</color> coins.";
     }
 
@@ -102,12 +102,12 @@ public class ConfirmBetPopup : Singleton<ConfirmBetPopup>
         GameManager.Instance.ServerReady();
         firstChild.SetActive(false);
 
-        int nessBet = BetPopup.Instance.SelectedBet();
+        int bet = BetPopup.Instance.SelectedBet();
         // A zero bet charges nothing. Otherwise the bet is deducted, and the coin counter
         // animation starts in the callback.
-        if (nessBet > 0)
+        if (bet > 0)
         {
-            GameManager.Instance.AddCoin(-nessBet, delegate ()
+            GameManager.Instance.AddCoin(-bet, delegate ()
             {
                 StartCoroutine(HomeManager.Instance.Counting());
             });
