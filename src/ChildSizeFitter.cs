@@ -33,14 +33,14 @@ public class ChildSizeFitter : MonoBehaviour
     void Start()
     {
         rectTransform = GetComponent<RectTransform>();
-        childRectTransform = (RectTransform)(transform.GetChild(0).GetComponent<RectTransform>());
+        childRectTransform = transform.GetChild(0).GetComponent<RectTransform>();
     }
 	
     void Update()
     {
         if (childRectTransform == null)
         {
-            childRectTransform = (RectTransform)(transform.GetChild(0).GetComponent<RectTransform>());
+            childRectTransform = transform.GetChild(0).GetComponent<RectTransform>();
         }
         // The offset is taken off the current size here, as it is added back below.
         float fWidth = rectTransform.sizeDelta.x - offset.x;
