@@ -342,7 +342,7 @@ public class ProfileManager : Singleton<ProfileManager>
     public void ShowShop()
     {
         ShopPopup.Instance.Show(1);
-        Hide2();
+        HideForShop();
     }
 
     public void EditAvatar()
@@ -553,7 +553,7 @@ public class ProfileManager : Singleton<ProfileManager>
             else
             {
                 ShopPopup.Instance.Show(1);
-                Hide2();
+                HideForShop();
                 return;
             }
         }
@@ -596,7 +596,7 @@ public class ProfileManager : Singleton<ProfileManager>
             else
             {
                 ShopPopup.Instance.Show(1);
-                Hide2();
+                HideForShop();
                 return;
             }
         }
@@ -632,7 +632,7 @@ public class ProfileManager : Singleton<ProfileManager>
             else
             {
                 ShopPopup.Instance.Show(1);
-                Hide2();
+                HideForShop();
                 return;
             }
         }
@@ -668,7 +668,7 @@ public class ProfileManager : Singleton<ProfileManager>
             else
             {
                 ShopPopup.Instance.Show(1);
-                Hide2();
+                HideForShop();
                 return;
             }
         }
@@ -704,7 +704,7 @@ public class ProfileManager : Singleton<ProfileManager>
             else
             {
                 ShopPopup.Instance.Show(1);
-                Hide2();
+                HideForShop();
                 return;
             }
         }
@@ -740,7 +740,7 @@ public class ProfileManager : Singleton<ProfileManager>
             else
             {
                 ShopPopup.Instance.Show(1);
-                Hide2();
+                HideForShop();
                 return;
             }
         }
@@ -822,7 +822,7 @@ public class ProfileManager : Singleton<ProfileManager>
         HideBoard();
     }
 
-    public void Hide2()
+    public void HideForShop()
     {
         firstChild.SetActive(false);
         HideAvatarView();
