@@ -232,29 +232,29 @@ public class ProfileManager : Singleton<ProfileManager>
 
             float gameTimeDay = PlayerPrefs.GetFloat(GameManager.GAMETIMEDAY, 0);
             TimeSpan t1 = TimeSpan.FromSeconds(gameTimeDay);
-            string answer1 = string.Empty;
-            answer1 += t1.Hours + " hours ";
-            answer1 += t1.Minutes + " minutes";
-            timedayText.text = answer1;
+            string dayStr = string.Empty;
+            dayStr += t1.Hours + " hours ";
+            dayStr += t1.Minutes + " minutes";
+            timedayText.text = dayStr;
 
             float gameTimeTotal = PlayerPrefs.GetFloat(GameManager.GAMETIMETOTAL, 0);
             TimeSpan t2 = TimeSpan.FromSeconds(gameTimeTotal);
-            string answer2 = string.Empty;
+            string totalStr = string.Empty;
             if(t2.Days/365 > 0)
             {
-                answer2 += t2.Days / 365 + " years ";
+                totalStr += t2.Days / 365 + " years ";
             }
             if ((t2.Days - (t2.Days / 365) * 365) / 30 > 0)
             {
-                answer2 += ((t2.Days - (t2.Days / 365) * 365) / 30) + " months ";
+                totalStr += ((t2.Days - (t2.Days / 365) * 365) / 30) + " months ";
             }
             if (t2.Days - (t2.Days / 365) * 365 - ((t2.Days - (t2.Days / 365) * 365) / 30) * 30 > 0)
             {
-                answer2 += (t2.Days - (t2.Days / 365) * 365 - ((t2.Days - (t2.Days / 365) * 365) / 30) * 30) + " days ";
+                totalStr += (t2.Days - (t2.Days / 365) * 365 - ((t2.Days - (t2.Days / 365) * 365) / 30) * 30) + " days ";
             }
-            answer2 += t2.Hours + " hours ";
-            answer2 += t2.Minutes + " minutes";
-            timetotalText.text = answer2;
+            totalStr += t2.Hours + " hours ";
+            totalStr += t2.Minutes + " minutes";
+            timetotalText.text = totalStr;
         }
     }
 
@@ -314,29 +314,29 @@ public class ProfileManager : Singleton<ProfileManager>
 
         float gameTimeDay = PlayerPrefs.GetFloat(GameManager.GAMETIMEDAY, 0);
         TimeSpan t1 = TimeSpan.FromSeconds(gameTimeDay);
-        string answer1 = string.Empty;
-        answer1 += t1.Hours + " hours ";
-        answer1 += t1.Minutes + " minutes";
-        timedayText.text = answer1;
+        string dayStr = string.Empty;
+        dayStr += t1.Hours + " hours ";
+        dayStr += t1.Minutes + " minutes";
+        timedayText.text = dayStr;
 
         float gameTimeTotal = PlayerPrefs.GetFloat(GameManager.GAMETIMETOTAL, 0);
         TimeSpan t2 = TimeSpan.FromSeconds(gameTimeTotal);
-        string answer2 = string.Empty;
+        string totalStr = string.Empty;
         if (t2.Days / 365 > 0)
         {
-            answer2 += t2.Days / 365 + " years ";
+            totalStr += t2.Days / 365 + " years ";
         }
         if((t2.Days - (t2.Days / 365) * 365) / 30 > 0)
         {
-            answer2 += ((t2.Days - (t2.Days / 365) * 365) / 30) + " months ";
+            totalStr += ((t2.Days - (t2.Days / 365) * 365) / 30) + " months ";
         }
         if (t2.Days - (t2.Days / 365) * 365 - ((t2.Days - (t2.Days / 365) * 365) / 30) * 30 > 0)
         {
-            answer2 += (t2.Days - (t2.Days / 365) * 365 - ((t2.Days - (t2.Days / 365) * 365) / 30) * 30) + " days ";
+            totalStr += (t2.Days - (t2.Days / 365) * 365 - ((t2.Days - (t2.Days / 365) * 365) / 30) * 30) + " days ";
         }
-        answer2 += t2.Hours + " hours ";
-        answer2 += t2.Minutes + " minutes";
-        timetotalText.text = answer2;
+        totalStr += t2.Hours + " hours ";
+        totalStr += t2.Minutes + " minutes";
+        timetotalText.text = totalStr;
     }
 
     public void ShowShop()
@@ -1007,23 +1007,20 @@ public class ProfileManager : Singleton<ProfileManager>
 
     public void ShareFacebook()
     {
-        string refLink = string.Empty;
-        refLink = "https://play.google.com/store/apps/details?id=com.ixtelor.oonofriendsparty";
+        string refLink = "https://play.google.com/store/apps/details?id=com.ixtelor.oonofriendsparty";
         FB.ShareLink(new System.Uri(refLink), string.Empty, string.Empty, null, ShareCallback);
     }
 
     public void ShareRoomToFacebook(string code)
     {
-        string refLink = string.Empty;
-        refLink = "https://play.google.com/store/apps/details?id=com.ixtelor.oonofriendsparty";
+        string refLink = "https://play.google.com/store/apps/details?id=com.ixtelor.oonofriendsparty";
         FB.ShareLink(new System.Uri(refLink), "Join with me!", "I'm in room " + code + ", join with me now!", null, ShareCallback);
     }
 
 	private int pauseBy;
 	public void ShareGooglePlus()
 	{
-        string refLink = string.Empty;
-        refLink = "https://plus.google.com/share?url=https%3A//play.google.com/store/apps/details?id=com.ixtelor.oonofriendsparty";
+        string refLink = "https://plus.google.com/share?url=https%3A//play.google.com/store/apps/details?id=com.ixtelor.oonofriendsparty";
         pauseBy = 1;
 		PlayerPrefs.SetInt("GooglePlus", 1);
 		Application.OpenURL(refLink);
@@ -1031,8 +1028,7 @@ public class ProfileManager : Singleton<ProfileManager>
 
 	public void Rate()
 	{
-        string refLink = string.Empty;
-        refLink = "https://play.google.com/store/apps/details?id=com.ixtelor.oonofriendsparty";
+        string refLink = "https://play.google.com/store/apps/details?id=com.ixtelor.oonofriendsparty";
         if (PlayerPrefs.GetInt("Rated", 0) == 1)
             return;
         pauseBy = 2;
