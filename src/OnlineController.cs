@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 public class OnlineController : Singleton<OnlineController>
 {
-    /// <summary>Event 23: a turn passed without a card (Player.cs).</summary>
-    private const byte PASS_EVENT = 23;
+    /// <summary>The room's event of a turn passed without a card.</summary>
+    public const byte PASS_EVENT = 23;
 
     [HideInInspector]
     public SelectPlayerPopup.CreateType joinType;
@@ -112,7 +112,7 @@ public class OnlineController : Singleton<OnlineController>
     }
 
     /// <summary>
-    /// A move plays on its sender's seat; event 23 passes the turn.
+    /// A move plays on its sender's seat; PASS_EVENT passes the turn.
     /// </summary>
     private void OnEvent(byte eventCode, object content, int senderId)
     {

@@ -88,11 +88,9 @@ public class Player : MonoBehaviour
                                 GameManager.Instance.NextPlayer();
                                 if (GameManager.gameMode == GameManager.GAMEMODE.ONLINE)
                                 {
-                                    // Event code 23 tells other clients that this turn passed
-                                    // without a card being played.
-                                    byte evCode = 23;
-                                    bool reliable = true;
-                                    PhotonNetwork.RaiseEvent(evCode, null, reliable, null);
+                                    // Tells the other clients that this turn passed without a
+                                    // card being played.
+                                    PhotonNetwork.RaiseEvent(OnlineController.PASS_EVENT, null, true, null);
                                 }
                             }
                             else
@@ -877,9 +875,7 @@ public class Player : MonoBehaviour
             GameManager.Instance.NextPlayer();
             if (GameManager.gameMode == GameManager.GAMEMODE.ONLINE)
             {
-                byte evCode = 23;
-                bool reliable = true;
-                PhotonNetwork.RaiseEvent(evCode, null, reliable, null);
+                PhotonNetwork.RaiseEvent(OnlineController.PASS_EVENT, null, true, null);
             }
         }
         else
