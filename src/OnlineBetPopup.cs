@@ -36,7 +36,7 @@ public class OnlineBetPopup : Singleton<OnlineBetPopup> {
 		WaitingPopup.Instance.Show("Waiting for other player...");
 
 		firstChild.SetActive(false);
-		OnlineController.Instance.UnoJoinRandom2();
+		OnlineController.Instance.UnoJoinTournamentRoom();
 		Firebase.Analytics.FirebaseAnalytics.LogEvent("PlayMultiplayer", "Tournament", 1);
 	}
 

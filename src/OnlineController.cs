@@ -50,7 +50,7 @@ public class OnlineController : Singleton<OnlineController>
     /// <summary>
     /// Tournament: any room, paid by the number of players.
     /// </summary>
-    public void UnoJoinRandom2()
+    public void UnoJoinTournamentRoom()
     {
         JoinRandom(SelectPlayerPopup.CreateType.TOURNAMENT);
     }
