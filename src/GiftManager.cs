@@ -210,12 +210,12 @@ public class GiftManager : Singleton<GiftManager>
             number++;
         }
 
-        int currentDailyAds = GameManager.Today;
+        int today = GameManager.Today;
 
-        if (PlayerPrefs.GetInt("LastFreeCoinDay", -1) != currentDailyAds)
+        if (PlayerPrefs.GetInt("LastFreeCoinDay", -1) != today)
         {
             PlayerPrefs.SetInt("AdsCount", 0);
-            PlayerPrefs.SetInt("LastFreeCoinDay", currentDailyAds);
+            PlayerPrefs.SetInt("LastFreeCoinDay", today);
         }
         if (PlayerPrefs.GetInt("AdsCount", 0) < ResourcesManager.Instance.maxDailyAds)
         {
