@@ -102,8 +102,8 @@ public class HomeManager : Singleton<HomeManager>
         // screens can use the back key for themselves.
         if (canvas.isActiveAndEnabled && Input.GetKeyUp(KeyCode.Escape) && Application.platform == RuntimePlatform.Android)
             {
-            AndroidJavaClass classtemp = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject objActivity = classtemp.GetStatic<AndroidJavaObject>("currentActivity");
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject objActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             objActivity.Call<bool>("moveTaskToBack", true);
             }
 
