@@ -8,13 +8,9 @@ using Random = UnityEngine.Random;
 
 public class GameManager : Singleton<GameManager>
 {
-    /// <summary>
-    /// OFFLINE and NORMAL are one mode, so the computer seats play in an offline game.
-    /// </summary>
     public enum GAMEMODE
     {
         OFFLINE = 0,
-        NORMAL = 0,
         ONLINE = 1
     }
 

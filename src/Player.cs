@@ -98,7 +98,7 @@ public class Player : MonoBehaviour
                                 GameManager.Instance.nNeedCard = 1;
                             }
                         }
-                    else if (GameManager.gameMode == GameManager.GAMEMODE.NORMAL)
+                    else if (GameManager.gameMode == GameManager.GAMEMODE.OFFLINE)
                         {
                             // Computer seats wait fFactor*REMAINING before drawing, then the same
                             // again before passing; with REMAINING 5 that is 1.04 s and then 2.08
@@ -143,7 +143,7 @@ public class Player : MonoBehaviour
                                     GameManager.Instance.ShowUnoButton();
                                 }
                             }
-                            else if (GameManager.gameMode == GameManager.GAMEMODE.NORMAL)
+                            else if (GameManager.gameMode == GameManager.GAMEMODE.OFFLINE)
                             {
                                 if (fTimer >= fFactor * GameManager.REMAINING)
                                 {
@@ -156,7 +156,7 @@ public class Player : MonoBehaviour
                             }
                         }
 
-                        if (GameManager.gameMode == GameManager.GAMEMODE.NORMAL)
+                        if (GameManager.gameMode == GameManager.GAMEMODE.OFFLINE)
                         {
                             if (playerAlign != PlayerAlign.PLAYER)
                             {
@@ -834,7 +834,7 @@ public class Player : MonoBehaviour
             }
             else
             {
-                if (GameManager.gameMode == GameManager.GAMEMODE.NORMAL)
+                if (GameManager.gameMode == GameManager.GAMEMODE.OFFLINE)
                {
                     StartCoroutine(CardManager.Instance.DistributeCards(this, 1));
                     StartCoroutine(WaitForRecheck());
@@ -857,7 +857,7 @@ public class Player : MonoBehaviour
             }
             else
             {
-                if (GameManager.gameMode == GameManager.GAMEMODE.NORMAL)
+                if (GameManager.gameMode == GameManager.GAMEMODE.OFFLINE)
                 {
                     UseCard(TimeOutOrderCard());
                 }
