@@ -146,8 +146,7 @@ public class FriendsManager : Singleton<FriendsManager>
 
                     // Years count as 365 days and months as 30 days. Example: 40,000,000 s is 462
                     // days 23 h 6 min, shown as "1 years 3 months 7 days 23 hours 6 minutes".
-                    float totalTime = user.gametime;
-                    System.TimeSpan t = System.TimeSpan.FromSeconds(totalTime);
+                    System.TimeSpan t = System.TimeSpan.FromSeconds(user.gametime);
                     string totalStr = string.Empty;
                     if (t.Days / 365 > 0)
                     {
@@ -203,8 +202,7 @@ public class FriendsManager : Singleton<FriendsManager>
                  gamewonText.text = user.gamewon.ToString();
                  starText.text = user.star.ToString();
 
-                         float totalTime = user.gametime;
-                 System.TimeSpan t = System.TimeSpan.FromSeconds(totalTime);
+                 System.TimeSpan t = System.TimeSpan.FromSeconds(user.gametime);
                  string totalStr = string.Empty;
                  if (t.Days / 365 > 0)
                  {
