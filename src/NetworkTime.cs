@@ -25,9 +25,8 @@ public class NetworkTime : IEnumerator {
 						var s = _request.webRequest.GetResponseHeader("date");
 						// AssumeUniversal reads the GMT text as UTC, so ToUniversalTime keeps the
 						// value unchanged but marked Utc.
-						var d = DateTime.ParseExact(s, "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeUniversal).ToUniversalTime();
-						_time = d;
-						return d;
+						_time = DateTime.ParseExact(s, "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeUniversal).ToUniversalTime();
+						return _time;
 					}
 				} else {
 					return DateTime.UtcNow;
