@@ -158,7 +158,7 @@ public class GiftManager : Singleton<GiftManager>
 
     public void GetDaily()
     {
-        Immortal.Instance.AdsType = 1;
+        Immortal.Instance.AdsType = (int)Immortal.AdsTypes.DailyReward;
         Immortal.Instance.ShowUnityRewardedAd();
     }
 

@@ -1001,7 +1001,7 @@ public class ProfileManager : Singleton<ProfileManager>
     //unity ads
     public void Ads()
     {
-        Immortal.Instance.AdsType = 0;
+        Immortal.Instance.AdsType = (int)Immortal.AdsTypes.FreeCoins;
         Immortal.Instance.ShowUnityRewardedAd();
     }
 
